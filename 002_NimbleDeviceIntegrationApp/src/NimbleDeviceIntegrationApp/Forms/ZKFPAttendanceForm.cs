@@ -260,8 +260,8 @@ namespace NimbleDeviceIntegrationApp.Forms
                 Thread captureThread = new Thread(new ThreadStart(DoCapture));
                 // A background thread, so it does not keep the process alive once the forms close.
                 captureThread.IsBackground = true;
-                captureThread.Start();
                 bIsTimeToDie = false;
+                captureThread.Start();
             }
             else
             {

@@ -1,0 +1,6 @@
+namespace NimbleDeviceIntegration.AppCore
+{
+    public interface IJsonResponse
+    {
+    }
+}
