@@ -4,6 +4,8 @@
 // beside it) and keeps everything in memory while it runs. Start it with
 // "--urls http://127.0.0.1:5080". GET /stub/logs and /stub/photos show what it stored.
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -17,7 +19,9 @@ var devices = seed["Devices"]!.AsArray();
 var users = seed["Users"]!.AsArray().Select(u => u!.AsObject()).ToList();
 var logs = new List<JsonObject>();
 var photos = new List<JsonObject>();
-var tokens = new HashSet<string>();
+// Tokens are signed with the seed's TokenSecret, so one issued before a restart still holds.
+var secret = Encoding.UTF8.GetBytes(seed["TokenSecret"]!.GetValue<string>());
+string Sign(string data) => Convert.ToHexString(HMACSHA256.HashData(secret, Encoding.UTF8.GetBytes(data)));
 var gate = new object();
 const string Base = "/api/DeviceIntegration/";
 
@@ -30,8 +34,8 @@ static string Text(JsonNode? node) => node is JsonValue v && v.TryGetValue(out s
 app.Use(async (context, next) =>
 {
     string path = context.Request.Path.Value ?? "";
-    bool known;
-    lock (gate) known = tokens.Contains(context.Request.Query["AccessToken"].ToString());
+    string[] token = context.Request.Query["AccessToken"].ToString().Split('.');
+    bool known = token.Length == 2 && token[1] == Sign(token[0]);
     if (path.StartsWith(Base) && !path.EndsWith("/ApiLogin") && !known)
         await Answer("error", "Invalid or expired access token.").ExecuteAsync(context);
     else
@@ -43,9 +47,8 @@ app.MapPost(Base + "ApiLogin", (JsonObject login) =>
     bool valid = logins.Any(l => Text(l!["User"]) == Text(login["User"]) && Text(l!["Pass"]) == Text(login["Pass"]));
     if (!valid)
         return Results.Json(new { Status = 0, Message = "Invalid user name or password.", Data = (object?)null });
-    string token = Guid.NewGuid().ToString("N");
-    lock (gate) tokens.Add(token);
-    return Results.Json(new { Status = 1, Message = "Login successful.", Data = new { Token = token } });
+    string issued = Guid.NewGuid().ToString("N");
+    return Results.Json(new { Status = 1, Message = "Login successful.", Data = new { Token = $"{issued}.{Sign(issued)}" } });
 });
 
 app.MapGet(Base + "GetDeviceList", (string? ClientMac) =>

@@ -17,7 +17,7 @@ namespace NimbleDeviceIntegration.Service
         public static AppConfigModel AppConfigModel = new AppConfigModel
         {
             ApiBaseUrl = ConfigurationManager.AppSettings["ApiBaseUrl"],
-            ApiRequestTimeOutMinute = Convert.ToDecimal(ConfigurationManager.AppSettings["ApiRequestTimeOutMinute"] ?? "1"),
+            ApiRequestTimeOutMinute = Convert.ToDecimal(ConfigurationManager.AppSettings["ApiRequestTimeOutMinute"]),
             ClientMacAddress = ConfigurationManager.AppSettings["ClientMacAddress"],
             DefaultLoginUser = ConfigurationManager.AppSettings["DefaultLoginUser"],
             DefaultLoginPwd = ConfigurationManager.AppSettings["DefaultLoginPwd"]
