@@ -28,7 +28,6 @@ namespace NimbleDeviceIntegration.Tests
     /// </summary>
     public class StandIns : IDisposable
     {
-        public const string ApiUrl = "http://127.0.0.1:5181/api/DeviceIntegration/";
         public static readonly string Root = FindRoot();
         public static readonly string TerminalsDir = Path.Combine(Path.GetTempPath(), "zkem-tests-" + Guid.NewGuid().ToString("N"));
         private readonly Process _server;

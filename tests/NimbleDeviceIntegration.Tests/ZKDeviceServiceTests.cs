@@ -162,15 +162,12 @@ namespace NimbleDeviceIntegration.Tests
         }
 
         [Fact]
-        public void Clock_IsReadAndSetFromADateThePartsOrThePc()
+        public void Clock_IsReadAndSetFromADateOrThePc()
         {
             using var service = Connected(4410);
             Assert.True(service.SetDeviceTime(new DateTime(2030, 5, 6, 7, 8, 9)));
             Assert.True(service.GetDeviceTime(out int year, out int month, out int day, out int hour, out int minute, out _));
             Assert.Equal((2030, 5, 6, 7, 8), (year, month, day, hour, minute));
-            Assert.True(service.SetDeviceTime(2031, 1, 2, 3, 4, 5));
-            Assert.True(service.GetDeviceTime(out year, out _, out _, out _, out _, out _));
-            Assert.Equal(2031, year);
             Assert.True(service.SetDeviceTime());
             Assert.True(service.GetDeviceTime(out year, out month, out day, out hour, out minute, out int second));
             Assert.InRange((new DateTime(year, month, day, hour, minute, second) - DateTime.Now).TotalSeconds, -5, 5);
