@@ -19,7 +19,6 @@ namespace NimbleDeviceIntegrationApp.Helpers
         public static void ClearGrid(DataGridView grid)
         {
             grid.DataSource = null;
-            grid.Rows.Clear();
         }
 
         /// <summary>
