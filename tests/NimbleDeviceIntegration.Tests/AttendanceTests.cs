@@ -5,7 +5,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,34 +15,44 @@ namespace NimbleDeviceIntegration.Tests
     /// ZKFP_READER.
     /// </summary>
     [Collection("StandIns")]
-    public class AttendanceTests
+    public class AttendanceTests : IDisposable
     {
         private static readonly string Finger = Path.Combine(Path.GetTempPath(), "zkfp-finger.txt");
+        private ZKFPAttendanceForm _form;
 
-        private static ZKFPAttendanceForm OpenKiosk(bool withReader = true)
+        private ZKFPAttendanceForm OpenKiosk(bool withReader = true)
         {
             Environment.SetEnvironmentVariable("ZKFP_READER", withReader ? Finger : null);
-            var form = new ZKFPAttendanceForm();
-            form.Show();
-            return form;
+            _form = new ZKFPAttendanceForm();
+            _form.Show();
+            return _form;
         }
 
         private static string Status(Form form) => Ui.Get<Label>(form, "lblStatus").Text;
 
         private static void StartAndPress(ZKFPAttendanceForm form, string enrollId, string template, string expectedStatus)
         {
-            Ui.Get<TextBox>(form, "EnrollNumberTextbox").Text = enrollId;
             Ui.Get<Button>(form, "BtnAttendance").PerformClick();
             Assert.Equal("Please enter enroll number and press finger.", Status(form));
+            Press(form, enrollId, template, expectedStatus);
+        }
+
+        private static void Press(ZKFPAttendanceForm form, string enrollId, string template, string expectedStatus)
+        {
+            Ui.Get<TextBox>(form, "EnrollNumberTextbox").Text = enrollId;
             File.WriteAllText(Finger, template);
             Ui.WaitFor(() => Status(form) == expectedStatus);
         }
 
-        private static void Close(ZKFPAttendanceForm form)
+        /// <summary>
+        /// Closes the kiosk after each test, failed or not, so its capture thread does not take the
+        /// next test's finger.
+        /// </summary>
+        public void Dispose()
         {
-            Ui.Call(form, "btnFinalize_Click");
-            Ui.Get<System.Threading.Timer>(form, "_timerThread")?.Dispose();
-            form.Dispose();
+            Ui.Call(_form, "btnFinalize_Click");
+            Ui.Get<System.Threading.Timer>(_form, "_timerThread")?.Dispose();
+            _form.Dispose();
         }
 
         private static void WriteTemplate(string enrollId, string template) =>
@@ -59,7 +68,6 @@ namespace NimbleDeviceIntegration.Tests
             Environment.SetEnvironmentVariable("ZKFP_READER", Finger);
             Ui.Call(form, "EnrollNumberTextbox_KeyPress", new KeyPressEventArgs('\r'));
             Assert.Equal("Please enter enroll number and press finger.", Status(form));
-            Close(form);
         }
 
         [Fact]
@@ -68,7 +76,6 @@ namespace NimbleDeviceIntegration.Tests
             WriteTemplate("301", "VGVtcGxhdGUgb2YgMzAx");
             var form = OpenKiosk();
             StartAndPress(form, "301", "VGVtcGxhdGUgb2YgMzAx", "Attendance Successful for Enrollment ID: 301");
-            Close(form);
 
             var log = StandIns.Stored("logs").Single(l => (int)l["AttEnrollID"] == 301);
             Assert.Equal((1, true, "4"), ((int)log["DeviceID"], (bool)log["isRealTimeLog"], (string)log["DownloadSource"]));
@@ -82,8 +89,7 @@ namespace NimbleDeviceIntegration.Tests
             WriteTemplate("302", "VGVtcGxhdGUgb2YgMzAy");
             var form = OpenKiosk();
             StartAndPress(form, "302", "U29tZWJvZHkgZWxzZSdzIGZpbmdlcg==", "Employee Identification failed for Enrollment ID: 302");
-            StartAndPress(form, "", "VGVtcGxhdGUgb2YgMzAy", "Please enter Enrollment ID.");
-            Close(form);
+            Press(form, "", "VGVtcGxhdGUgb2YgMzAy", "Please enter Enrollment ID.");
             Assert.DoesNotContain(StandIns.Stored("logs"), l => (int)l["AttEnrollID"] == 302);
         }
 
@@ -94,7 +100,6 @@ namespace NimbleDeviceIntegration.Tests
             File.Delete(logFile);
             WriteTemplate("303", "VGVtcGxhdGUgb2YgMzAz");
             var form = OpenKiosk();
-            typeof(ZKFPAttendanceForm).GetField("_period", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, 1000);
             string apiUrl = BaseApiConsumeHelper.AppConfigModel.ApiBaseUrl;
             BaseApiConsumeHelper.AppConfigModel.ApiBaseUrl = "http://127.0.0.1:5199/api/DeviceIntegration/";
             try
@@ -107,8 +112,10 @@ namespace NimbleDeviceIntegration.Tests
             {
                 BaseApiConsumeHelper.AppConfigModel.ApiBaseUrl = apiUrl;
             }
-            Ui.WaitFor(() => StandIns.Stored("logs").Any(l => (int)l["AttEnrollID"] == 303) && File.ReadAllText(logFile) == "");
-            Close(form);
+            // The next timer run is started now that the line is on disk, so it cannot meet the
+            // punch's append; the length is read without opening the file that run rewrites.
+            Ui.Get<System.Threading.Timer>(form, "_timerThread").Change(0, -1);
+            Ui.WaitFor(() => StandIns.Stored("logs").Any(l => (int)l["AttEnrollID"] == 303) && new FileInfo(logFile).Length == 0);
             Assert.Equal(false, (bool)StandIns.Stored("logs").Single(l => (int)l["AttEnrollID"] == 303)["isRealTimeLog"]);
         }
 
@@ -120,7 +127,7 @@ namespace NimbleDeviceIntegration.Tests
             using var boxes = new MessageBoxes();
             try
             {
-                OpenKiosk().Dispose();
+                OpenKiosk();
             }
             finally
             {
