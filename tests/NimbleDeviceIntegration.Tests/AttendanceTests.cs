@@ -116,7 +116,7 @@ namespace NimbleDeviceIntegration.Tests
             // punch's append; the length is read without opening the file that run rewrites.
             Ui.Get<System.Threading.Timer>(form, "_timerThread").Change(0, -1);
             Ui.WaitFor(() => StandIns.Stored("logs").Any(l => (int)l["AttEnrollID"] == 303) && new FileInfo(logFile).Length == 0);
-            Assert.Equal(false, (bool)StandIns.Stored("logs").Single(l => (int)l["AttEnrollID"] == 303)["isRealTimeLog"]);
+            Assert.False((bool)StandIns.Stored("logs").Single(l => (int)l["AttEnrollID"] == 303)["isRealTimeLog"]);
         }
 
         [Fact]
