@@ -2,8 +2,9 @@
  * Stand-in for user32.dll's SendMessageA under Mono on Linux, built as libuser32.so beside the
  * program (stubs/user32/user32.targets). Mono's own map sends SendMessageA to a function that
  * only prints, so the message never reaches the window. This one hands it to Mono's Windows
- * Forms (System.Windows.Forms.XplatUI.SendMessage), which runs the window's WndProc on its UI
- * thread while the caller waits, and returns the window's answer. The runtime's embedding API
+ * Forms (System.Windows.Forms.XplatUI.SendMessage). On the window's UI thread that runs the
+ * WndProc and returns its answer; from another thread it queues the message for the UI thread
+ * and returns 0 at once, where Windows would wait for the answer. The runtime's embedding API
  * is exported by the mono executable itself, so nothing is linked here.
  */
 #include <stdint.h>

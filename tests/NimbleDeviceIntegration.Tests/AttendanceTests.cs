@@ -68,6 +68,11 @@ namespace NimbleDeviceIntegration.Tests
             Environment.SetEnvironmentVariable("ZKFP_READER", Finger);
             Ui.Call(form, "EnrollNumberTextbox_KeyPress", new KeyPressEventArgs('\r'));
             Assert.Equal("Please enter enroll number and press finger.", Status(form));
+
+            // Starting again disposes the last session's upload timer.
+            var timer = Ui.Get<System.Threading.Timer>(form, "_timerThread");
+            Ui.Get<Button>(form, "BtnAttendance").PerformClick();
+            Assert.Throws<ObjectDisposedException>(() => timer.Change(0, 0));
         }
 
         [Fact]
@@ -81,6 +86,9 @@ namespace NimbleDeviceIntegration.Tests
             Assert.Equal((1, true, "4"), ((int)log["DeviceID"], (bool)log["isRealTimeLog"], (string)log["DownloadSource"]));
             DateTime punch = DateTime.ParseExact($"{log["LogDate"]} {log["LogTime"]}", "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             Assert.InRange((punch - DateTime.UtcNow.AddMinutes(345)).TotalMinutes, -2, 2);
+
+            WriteTemplate("300000000", "TmluZSBkaWdpdHM=");
+            Press(form, "300000000", "TmluZSBkaWdpdHM=", "Attendance Successful for Enrollment ID: 300000000");
         }
 
         [Fact]

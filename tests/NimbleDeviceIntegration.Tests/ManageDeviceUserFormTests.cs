@@ -43,6 +43,11 @@ namespace NimbleDeviceIntegration.Tests
         [Fact]
         public void Login_OpensTheScreenOrShowsTheServersRefusal()
         {
+            // Without a login the screen closes itself before it is built.
+            SecurityService.LoginSuccessModel = null;
+            using (new MessageBoxes())
+                Assert.Empty(new ManageDeviceUserForm().Controls);
+
             var login = new LoginForm();
             login.Show();
             Control<TextBox>(login, "UserNameTextbox").Text = "admin";

@@ -60,8 +60,8 @@ namespace NimbleDeviceIntegration.Service
         public async Task<ClientResponse> PushUserPhotoToServer(ICollection<int> enrollIDs, int DeviceID)
         {
             DirectoryInfo Directory = new DirectoryInfo(DIACommonHelper.GetUserPhotoPath());
-            // The count includes subfolders, so a folder holding only subfolders passes this check
-            // and the request can still be sent with no files in it.
+            // The count includes subfolders, so a folder holding only subfolders passes this check;
+            // the list of photos to send is checked as well below.
             if (Directory.GetFiles().Length + Directory.GetDirectories().Length == 0)
             {
                 return _response.Set("No file found for upload", _response.ERROR, "", null);
@@ -71,6 +71,10 @@ namespace NimbleDeviceIntegration.Service
             // when its name without ".jpg" equals an enroll ID as text, so "1025.jpg" matches ID
             // 1025 and "01025.jpg" does not.
             List<FileInfo> uploadFileList = Directory.GetFiles("*.jpg").Where(wh => enrollIDs == null || enrollIDs.Select(s => s.ToString()).Contains(wh.Name.Replace(@".jpg", ""))).ToList();
+            if (uploadFileList.Count == 0)
+            {
+                return _response.Set("No file found for upload", _response.ERROR, "", null);
+            }
 
             using var content = new MultipartFormDataContent();
             foreach (FileInfo NextFile in uploadFileList)
@@ -241,12 +245,13 @@ namespace NimbleDeviceIntegration.Service
         {
             try
             {
-                return JsonConvert.DeserializeObject<ClientResponse>(apiResponse);
+                return JsonConvert.DeserializeObject<ClientResponse>(apiResponse) ?? throw new JsonSerializationException("Empty response.");
             }
             catch (Exception)
             {
-                // A body that is not valid JSON, such as an HTML error page, becomes an "error"
-                // response whose message is the raw body, so callers never see a parse exception.
+                // A body that is not valid JSON, such as an HTML error page, or an empty or null body
+                // becomes an "error" response whose message is the raw body, so callers never see a
+                // parse exception or a null response.
                 return new ClientResponse().Set(apiResponse, "error", "Api Response", null);
             }
         }
@@ -255,12 +260,12 @@ namespace NimbleDeviceIntegration.Service
         {
             try
             {
-                return JsonConvert.DeserializeObject<SelfServiceApiModel>(apiResponse);
+                return JsonConvert.DeserializeObject<SelfServiceApiModel>(apiResponse) ?? throw new JsonSerializationException("Empty response.");
             }
             catch (Exception)
             {
-                // Any body that fails to parse is reported as NetworkError, with the raw text kept
-                // as the message.
+                // Any body that fails to parse, or is empty or null, is reported as NetworkError,
+                // with the raw text kept as the message.
                 return new SelfServiceApiModel()
                 {
                     Message = apiResponse,

@@ -31,7 +31,10 @@ namespace NimbleDeviceIntegrationApp.Forms
             {
                 if (_security.Login(model).Result)
                 {
-                    new ManageDeviceUserForm().Show();
+                    // The screen closes itself when the login gives no form permission.
+                    var screen = new ManageDeviceUserForm();
+                    if (!screen.IsDisposed)
+                        screen.Show();
                 }
             }
             catch (Exception ex)

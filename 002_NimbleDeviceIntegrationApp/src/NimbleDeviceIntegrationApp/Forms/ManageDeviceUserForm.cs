@@ -17,11 +17,13 @@ namespace NimbleDeviceIntegrationApp.Forms
 
         public ManageDeviceUserForm()
         {
-            // The form is only meant to open for a logged-in user with form permission.
+            // The form is only meant to open for a logged-in user with form permission. Close
+            // before the handle exists disposes the form, so construction stops there.
             if (!SecurityService.HasFormPermission())
             {
                 MessageBox.Show("You need to login to view this page. Click ok to close the form.");
                 Close();
+                return;
             }
             InitializeComponent();
             _apiService = new ApiCommunicationService();
@@ -142,16 +144,16 @@ namespace NimbleDeviceIntegrationApp.Forms
                     return;
                 }
 
-                AppCommonHelper.ShowStatusBar(WorkProgressLabel, $"Loaded [{userTemplates.Count}] Templates from DB and processing upload in device.", true);
+                AppCommonHelper.ShowStatusBar(WorkProgressLabel, $"Loaded [{userTemplates?.Count ?? 0}] Templates from DB and processing upload in device.", true);
 
                 bool UploadStatus = false;
                 string lastError = string.Empty;
                 // The device work runs on a thread-pool thread and the click handler returns at
-                // once. Exceptions thrown inside this task never reach the catch below, and its
-                // message boxes are shown from that thread.
+                // once. Exceptions thrown inside this task never reach the catch below; they are
+                // shown by the continuation, and its message boxes are shown from that thread.
                 Task.Run(() =>
                 {
-                    var deviceHelper = AppCommonHelper.GetDeviceInstance(_device.DeviceType, deviceIDTo);
+                    using var deviceHelper = AppCommonHelper.GetDeviceInstance(_device.DeviceType, deviceIDTo);
                     bool connectionIfAny = deviceHelper.ConnectDevice(_device.IpAddress, _device.Port, _device.CommKey, false, false, _device.DeviceType);
                     if (!connectionIfAny)
                     {
@@ -161,9 +163,9 @@ namespace NimbleDeviceIntegrationApp.Forms
                     {
                         // The first call sends every selected user with the loaded templates.
                         UploadStatus = deviceHelper.UploadUserInfoToDevice(_model, userTemplates);
-                        // The second call sends only Card users with no templates. Its result
-                        // replaces the first one, so the message below reflects this call.
-                        UploadStatus = deviceHelper.UploadUserInfoToDevice(_model.Where(wh => wh.BioType == "Card").ToList(), null);
+                        // The second call sends only Card users with no templates. Both calls must
+                        // succeed for the upload to be reported as a success.
+                        UploadStatus &= deviceHelper.UploadUserInfoToDevice(_model.Where(wh => wh.BioType == "Card").ToList(), null);
                         // Read after both calls, so it holds whatever error the helper last
                         // recorded.
                         lastError = deviceHelper.GetDeviceLastError();
@@ -176,7 +178,7 @@ namespace NimbleDeviceIntegrationApp.Forms
                             MessageBox.Show("Data Upload Success");
                         }
                     }
-                });
+                }).ContinueWith(t => MessageBox.Show(t.Exception.GetBaseException().Message), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception ex)
             {
@@ -340,6 +342,7 @@ namespace NimbleDeviceIntegrationApp.Forms
                         string lastError = _deviceService.GetDeviceLastError();
                         AppCommonHelper.ShowStatusBar(WorkProgressLabel, "No records found with message " + lastError, false);
                     }
+                    _deviceService.DisconnectDevice();
                 }
             }
             catch (Exception ex)

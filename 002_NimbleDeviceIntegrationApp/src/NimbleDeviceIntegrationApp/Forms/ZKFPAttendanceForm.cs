@@ -25,6 +25,7 @@ namespace NimbleDeviceIntegrationApp.Forms
         /// every pass to know when to stop.
         /// </summary>
         private bool bIsTimeToDie = false;
+        private Thread captureThread;
         private bool IsRegister = false;
         private bool bIdentify = true;
         private bool IsAutoOpen = false;
@@ -110,7 +111,9 @@ namespace NimbleDeviceIntegrationApp.Forms
 
         private void UploadBulkLogs()
         {
-            // Fires at once (due time 0), then every _period ms (60 s).
+            // The last session's timer is disposed. The new one is armed once it is assigned, then
+            // fires at once and every _period ms (60 s).
+            _timerThread?.Dispose();
             _timerThread = new System.Threading.Timer(_ =>
             {
                 // Pauses the timer while the worker is started and rearms it afterwards, so
@@ -122,7 +125,8 @@ namespace NimbleDeviceIntegrationApp.Forms
                     worker.RunWorkerAsync();
                 }
                 _timerThread.Change(_period, _period);
-            }, null, 0, _period);
+            }, null, Timeout.Infinite, _period);
+            _timerThread.Change(0, _period);
 
         }
         private void worker_DoWork(object sender, DoWorkEventArgs e)
@@ -130,12 +134,11 @@ namespace NimbleDeviceIntegrationApp.Forms
             BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
-                // The upload runs on a task that is not awaited, so DoWork returns as soon as the
-                // task is queued.
+                // DoWork waits for the upload, so the worker stays busy until it ends.
                 Task.Run(() =>
                 {
-                    var task = ProcessDownload();
-                });
+                    return ProcessDownload();
+                }).Wait();
             }
             catch (Exception ex)
             {
@@ -151,7 +154,7 @@ namespace NimbleDeviceIntegrationApp.Forms
             }
             catch (Exception ex)
             {
-                lblStatus.Text = "Unable to download with Error: " + ex.Message;
+                lblStatus.BeginInvoke(new Action(() => lblStatus.Text = "Unable to download with Error: " + ex.Message));
                 return false;
             }
         }
@@ -257,7 +260,7 @@ namespace NimbleDeviceIntegrationApp.Forms
             {
                 UploadBulkLogs();
 
-                Thread captureThread = new Thread(new ThreadStart(DoCapture));
+                captureThread = new Thread(new ThreadStart(DoCapture));
                 // A background thread, so it does not keep the process alive once the forms close.
                 captureThread.IsBackground = true;
                 bIsTimeToDie = false;
@@ -271,12 +274,12 @@ namespace NimbleDeviceIntegrationApp.Forms
         }
 
         /// <summary>
-        /// Polls the reader every 200 ms until bIsTimeToDie is set; matching is handed to the UI
-        /// thread.
+        /// Polls the reader every 200 ms until bIsTimeToDie is set or a newer session's thread has
+        /// replaced this one; matching is handed to the UI thread.
         /// </summary>
         private void DoCapture()
         {
-            while (!bIsTimeToDie)
+            while (!bIsTimeToDie && captureThread == Thread.CurrentThread)
             {
                 // Exceptions are swallowed, so one failed read does not end the loop.
                 try
@@ -332,14 +335,13 @@ namespace NimbleDeviceIntegrationApp.Forms
                             var all_data = System.IO.File.ReadAllText(filePath);
                             var refTemp = zkfp.Base64String2Blob(all_data);
                             string filename = filePath.Substring(filePath.LastIndexOf('\\') + 1);
-                            // For "FILE_15_2.txt" the suffix is "2", and the template id becomes
-                            // "15" + "2" = 152.
+                            // For "FILE_15_2.txt" the suffix is "2", and the template id is 2. The
+                            // cache holds only this employee's templates, so the suffix tells them
+                            // apart, and an enrollment number of any length fits the int id.
                             var splitTempCount = filename.Split('_').Last().Split('.').First();
-                            var selectedTempId = AttEnrollID + splitTempCount;
-                            // Throws FormatException for a non-numeric enrollment number, and
-                            // OverflowException once the joined digits exceed int.MaxValue.
+                            var selectedTempId = splitTempCount;
                             int tempId = Convert.ToInt32(selectedTempId);
-                            zkfp.ZKFP_ERR_OK = ret = zkfp2.DBAdd(mDBHandle, tempId, refTemp);
+                            ret = zkfp2.DBAdd(mDBHandle, tempId, refTemp);
                             loadedTempIds.Add(tempId);
                         }
 
@@ -414,6 +416,7 @@ namespace NimbleDeviceIntegrationApp.Forms
             // The sleep gives the capture loop (200 ms per pass) time to see the flag and exit
             // before the device is closed and the SDK terminated.
             bIsTimeToDie = true;
+            _timerThread?.Change(Timeout.Infinite, Timeout.Infinite);
             RegisterCount = 0;
             Thread.Sleep(1000);
             zkfp2.CloseDevice(mDevHandle);
