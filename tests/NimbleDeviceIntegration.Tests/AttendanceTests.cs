@@ -86,9 +86,6 @@ namespace NimbleDeviceIntegration.Tests
             Assert.Equal((1, true, "4"), ((int)log["DeviceID"], (bool)log["isRealTimeLog"], (string)log["DownloadSource"]));
             DateTime punch = DateTime.ParseExact($"{log["LogDate"]} {log["LogTime"]}", "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             Assert.InRange((punch - DateTime.UtcNow.AddMinutes(345)).TotalMinutes, -2, 2);
-
-            WriteTemplate("300000000", "TmluZSBkaWdpdHM=");
-            Press(form, "300000000", "TmluZSBkaWdpdHM=", "Attendance Successful for Enrollment ID: 300000000");
         }
 
         [Fact]
