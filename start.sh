@@ -5,7 +5,7 @@
 # attach the fingerprint reader stand-in.
 set -eu
 root=$(cd "$(dirname "$0")" && pwd)
-app=$root/002_NimbleDeviceIntegrationApp/src/NimbleDeviceIntegrationApp/bin/Debug/net48
+app=$root/src/NimbleDeviceIntegrationApp/bin/Debug/net48
 server=$root/stubs/ApiServer/bin/Debug/net10.0/ApiServer.dll
 if [ ! -f "$app/NimbleDeviceIntegrationApp.exe" ] || [ ! -f "$server" ]; then
   dotnet build "$root/NimbleDeviceIntegration.slnx"
