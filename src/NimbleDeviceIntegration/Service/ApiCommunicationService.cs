@@ -133,8 +133,7 @@ namespace NimbleDeviceIntegration.Service
             {
                 // Object holds a parsed JSON value, so it is turned back into text and
                 // deserialized into the typed model.
-                var returnDevice = JsonConvert.DeserializeObject<Models.Device>(_response.Object.ToString());
-                return returnDevice;
+                return JsonConvert.DeserializeObject<Models.Device>(_response.Object.ToString());
             }
             else
             {
@@ -156,8 +155,7 @@ namespace NimbleDeviceIntegration.Service
             var _response = DeserilizeApiResponse(apiResponse);
             if (_response.IsSuccess)
             {
-                var returnDevice = JsonConvert.DeserializeObject<List<DeviceListModel>>(_response.Object.ToString());
-                return returnDevice;
+                return JsonConvert.DeserializeObject<List<DeviceListModel>>(_response.Object.ToString());
             }
             else
             {
@@ -173,8 +171,7 @@ namespace NimbleDeviceIntegration.Service
             var _response = await SendHttpClientGetRequest(apiUrl).ConfigureAwait(false);
             if (_response.IsSuccess)
             {
-                var returnDevice = JsonConvert.DeserializeObject<List<UserInfoModel>>(_response.Object.ToString());
-                return returnDevice;
+                return JsonConvert.DeserializeObject<List<UserInfoModel>>(_response.Object.ToString());
             }
             else
             {
@@ -194,8 +191,7 @@ namespace NimbleDeviceIntegration.Service
             var _response = DeserilizeApiResponse(apiResponse);
             if (_response.IsSuccess)
             {
-                var returnDevice = JsonConvert.DeserializeObject<List<UserTemplateModel>>(_response.Object.ToString());
-                return returnDevice;
+                return JsonConvert.DeserializeObject<List<UserTemplateModel>>(_response.Object.ToString());
             }
             else
             {
@@ -237,8 +233,7 @@ namespace NimbleDeviceIntegration.Service
             using var response = await httpClient.GetAsync(apiUrl).ConfigureAwait(false);
 
             var apiResponse = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-            var _response = DeserilizeApiResponse(apiResponse);
-            return _response;
+            return DeserilizeApiResponse(apiResponse);
         }
 
         public ClientResponse DeserilizeApiResponse(string apiResponse)

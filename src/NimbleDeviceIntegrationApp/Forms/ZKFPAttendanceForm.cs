@@ -131,7 +131,6 @@ namespace NimbleDeviceIntegrationApp.Forms
         }
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
                 // DoWork waits for the upload, so the worker stays busy until it ends.
@@ -339,8 +338,7 @@ namespace NimbleDeviceIntegrationApp.Forms
                             // cache holds only this employee's templates, so the suffix tells them
                             // apart, and an enrollment number of any length fits the int id.
                             var splitTempCount = filename.Split('_').Last().Split('.').First();
-                            var selectedTempId = splitTempCount;
-                            int tempId = Convert.ToInt32(selectedTempId);
+                            int tempId = Convert.ToInt32(splitTempCount);
                             ret = zkfp2.DBAdd(mDBHandle, tempId, refTemp);
                             loadedTempIds.Add(tempId);
                         }
@@ -348,7 +346,6 @@ namespace NimbleDeviceIntegrationApp.Forms
 
                         if (bIdentify)
                         {
-                            ret = zkfp.ZKFP_ERR_OK;
                             ret = zkfp2.DBIdentify(mDBHandle, CapTmp, ref fid, ref score);
                             // The id check rejects any match against a template that was not
                             // loaded for this enrollment number.
@@ -366,7 +363,7 @@ namespace NimbleDeviceIntegrationApp.Forms
                                 // The enrollment number and punch time joined by "::" form the
                                 // offline log line.
                                 string logMessage = $"{AttEnrollID}::{punchTime}";
-                                _response = _zkfpService.AutoSaveDeviceLogs(AttEnrollID, punchTime, verifyMode, applicationType.ToString());
+                                _response = _zkfpService.AutoSaveDeviceLogs(AttEnrollID, punchTime, verifyMode, applicationType);
                                 if (!_response.IsSuccess)
                                 {
                                     // OpenOrCreate plus seeking to the end appends one encrypted
