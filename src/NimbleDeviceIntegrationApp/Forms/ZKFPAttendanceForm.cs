@@ -118,7 +118,7 @@ namespace NimbleDeviceIntegrationApp.Forms
             {
                 // Pauses the timer while the worker is started and rearms it afterwards, so
                 // callbacks do not overlap.
-                _timerThread.Change(-1, -1);
+                _timerThread.Change(Timeout.Infinite, Timeout.Infinite);
                 // If the worker is still busy, this tick is skipped rather than queued.
                 if (!worker.IsBusy)
                 {
@@ -382,14 +382,14 @@ namespace NimbleDeviceIntegrationApp.Forms
                                 // Clearing after every attempt, matched or not, keeps one
                                 // employee's templates out of the next lookup.
                                 ret = zkfp2.DBClear(mDBHandle);
-                                zkfp.ZKFP_ERR_OK = 0;
+                                zkfp.ZKFP_ERR_OK = zkfperrdef.ZKFP_ERR_OK;
                                 message = "Attendance Successful for Enrollment ID: " + AttEnrollID;
                                 AppCommonHelper.ShowStatusBar(lblStatus, message, true);
                             }
                             else
                             {
                                 ret = zkfp2.DBClear(mDBHandle);
-                                zkfp.ZKFP_ERR_OK = 0;
+                                zkfp.ZKFP_ERR_OK = zkfperrdef.ZKFP_ERR_OK;
                                 message = "Employee Identification failed for Enrollment ID: " + AttEnrollID;
                                 AppCommonHelper.ShowStatusBar(lblStatus, message, false);
                             }
