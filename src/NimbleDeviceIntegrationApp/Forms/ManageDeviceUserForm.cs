@@ -69,9 +69,9 @@ namespace NimbleDeviceIntegrationApp.Forms
 
                 // BiotypeCombo.Text can be the empty first item as well as FingerPrint, Face or
                 // Card.
-                ICollection<UserInfoModel> _u = _apiService.GetDeviceUserListFromDb(_deviceId, _enrollNumber, BiotypeCombo.Text, false).Result;
-                DeviceUserListGrid.DataSource = _u;
-                AppCommonHelper.ShowStatusBar(WorkProgressLabel, string.Format("[{0}] Users from Db loaded successfully.", _u.Count), true);
+                ICollection<UserInfoModel> _users = _apiService.GetDeviceUserListFromDb(_deviceId, _enrollNumber, BiotypeCombo.Text, false).Result;
+                DeviceUserListGrid.DataSource = _users;
+                AppCommonHelper.ShowStatusBar(WorkProgressLabel, string.Format("[{0}] Users from Db loaded successfully.", _users.Count), true);
             }
             catch (Exception ex)
             {
@@ -396,8 +396,8 @@ namespace NimbleDeviceIntegrationApp.Forms
 
                     // A failed photo download is reported but does not stop the disconnect and
                     // server push below. The next status message replaces this one.
-                    bool UploadPhotoStatus = zkemDeviceHelper.DownloadUserPhoto(EnrollNumbers);
-                    if (!UploadPhotoStatus)
+                    bool DownloadPhotoStatus = zkemDeviceHelper.DownloadUserPhoto(EnrollNumbers);
+                    if (!DownloadPhotoStatus)
                     {
                         string lastError = zkemDeviceHelper.GetDeviceLastError();
                         AppCommonHelper.ShowStatusBar(WorkProgressLabel, $"User Photo download fail with error: {lastError}", false);
